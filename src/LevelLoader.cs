@@ -5,7 +5,6 @@ using Firebase.Analytics;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using VoxelBusters.DesignPatterns;
-using VoxelBusters.PolyQuest;
 
 /// <summary>
 /// Keeps a single instance across scene loads; maps chapter and level numbers to resource paths and

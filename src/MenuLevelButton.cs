@@ -1,6 +1,5 @@
 using VoxelBusters.DesignPatterns;
 using System.Collections;
-using Fireteam.MiniJSON;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 

@@ -1,4 +1,3 @@
-using Rendadex;
 using Sirenix.OdinInspector;
 using UnityEngine;
 #if UNITY_IOS

@@ -1,6 +1,5 @@
 using System;
 using UI;
-using UI.Trigger;
 using UnityEngine;
 using VoxelBusters.DesignPatterns;
 using Random = UnityEngine.Random;
