@@ -10,6 +10,7 @@ public class PowerManager : SingletonPattern<PowerManager>
     private void Start()
 	{
 		SetFPS(60);
+		SceneController.Instance.AfterSceneLoad += AfterSceneLoad;
 	}
 
 	private void AfterSceneLoad(string sceneName)

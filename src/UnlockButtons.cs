@@ -92,7 +92,7 @@ public class UnlockButtons : MonoBehaviour
 
 		// Only the first unlock applies the chosen type. Later purchases are recorded as Purchase
 		// and hide the no-ads button.
-		if (SaveManager.Instance.unlockType == UnlockType.Nothing)
+		if (SaveManager.Instance.unlockType == UnlockType.None)
 		{
 			chaptersScript.UnlockAllChapters(type);
 

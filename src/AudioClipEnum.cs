@@ -1,0 +1,16 @@
+public enum AudioClipEnum
+{
+    AqueductTap,
+    AqFinishRotate,
+    WaterFallIn,
+    WaterFallOut,
+    WaterMill,
+    WaterStreamIn,
+    GameMusic,
+    MenuMusic,
+    CloudsIn,
+    WinGame,
+    FirstStar,
+    SecondStar,
+    ThirdStar
+}

@@ -1,0 +1,5 @@
+public enum AudioFade
+{
+    FadeIn,
+    FadeOut
+}

@@ -1,0 +1,5 @@
+public enum ChapterState
+{
+    Locked,
+    Open
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a component that takes taps.
+/// </summary>
+public interface IControl
+{
+}

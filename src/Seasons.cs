@@ -1,0 +1,8 @@
+public enum Seasons
+{
+    None,
+    Normal,
+    Winter,
+    Christmas,
+    Halloween
+}
