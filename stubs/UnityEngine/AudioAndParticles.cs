@@ -120,7 +120,7 @@ namespace UnityEngine
         /// </summary>
         public void Stop() { playing = false; }
 
-        public void Emit(int count)
+        private void Emit(int count)
         {
             for (int i = 0; i < count; i++)
             {

@@ -45,8 +45,6 @@ namespace UnityEngine
                 }
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && gameObject.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour
@@ -71,12 +69,7 @@ namespace UnityEngine
             }
         }
 
-        public void StopAllCoroutines() { World.StopCoroutines(this, null); }
-
         public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
 
-        public void CancelInvoke() { World.CancelInvoke(this); }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -39,12 +39,6 @@ namespace UnityEngine
             keywords = new HashSet<string>(source.keywords);
         }
 
-        public Color color
-        {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetColor(string property, Color value) { vectors[property] = new Vector4(value.r, value.g, value.b, value.a); }
 
         public Color GetColor(string property)
@@ -285,7 +279,6 @@ namespace UnityEngine
     {
         public static Color color { get; set; }
 
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }
 

@@ -30,7 +30,6 @@ namespace UnityEngine
         public Transform transform { get { return transformValue; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public bool isStatic { get; set; }
         public Scene scene { get { return new Scene(sceneHandle); } }
 
@@ -157,18 +156,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in World.Live())
-            {
-                if (go.name == name && go.activeInHierarchy)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
         internal void SetScene(int handle)
         {
             sceneHandle = handle;
@@ -199,7 +186,6 @@ namespace UnityEngine
             var clone = new GameObject(name);
             clone.activeSelfValue = activeSelfValue;
             clone.tag = tag;
-            clone.layer = layer;
             clone.isStatic = isStatic;
             map[this] = clone;
             map[transform] = clone.transform;

@@ -150,19 +150,7 @@ namespace UnityEngine
             Type elementType = Serialization.ElementType(type);
             if (elementType != null)
             {
-                var items = e.EnumerateArray().Select(item => ReadValue(item, elementType, null)).ToList();
-                if (type.IsArray)
-                {
-                    Array array = Array.CreateInstance(elementType, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        array.SetValue(items[i], i);
-                    }
-                    return array;
-                }
-                IList list = (IList)Activator.CreateInstance(type);
-                items.ForEach(item => list.Add(item));
-                return list;
+                return Serialization.Collection(type, e.EnumerateArray().Select(item => ReadValue(item, elementType, null)));
             }
             object target = existing ?? Activator.CreateInstance(type, true);
             ReadFields(e, target);
@@ -204,6 +192,26 @@ namespace UnityEngine
                 return type.GetElementType();
             }
             return type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+        }
+
+        /// <summary>
+        /// An array or List of the given type holding the items.
+        /// </summary>
+        internal static object Collection(Type type, IEnumerable<object> items)
+        {
+            var list = items.ToList();
+            if (!type.IsArray)
+            {
+                IList result = (IList)Activator.CreateInstance(type);
+                list.ForEach(item => result.Add(item));
+                return result;
+            }
+            Array array = Array.CreateInstance(type.GetElementType(), list.Count);
+            for (int i = 0; i < list.Count; i++)
+            {
+                array.SetValue(list[i], i);
+            }
+            return array;
         }
 
         private static bool IsSerializable(Type type)
@@ -252,19 +260,7 @@ namespace UnityEngine
             Type element = ElementType(type);
             if (element != null)
             {
-                var items = ((IEnumerable)value).Cast<object>().Select(item => Copy(item, element, map)).ToList();
-                if (type.IsArray)
-                {
-                    Array array = Array.CreateInstance(element, items.Count);
-                    for (int i = 0; i < items.Count; i++)
-                    {
-                        array.SetValue(items[i], i);
-                    }
-                    return array;
-                }
-                IList list = (IList)Activator.CreateInstance(type);
-                items.ForEach(item => list.Add(item));
-                return list;
+                return Collection(type, ((IEnumerable)value).Cast<object>().Select(item => Copy(item, element, map)));
             }
             object copy = type.IsValueType ? value : Activator.CreateInstance(value.GetType(), true);
             CopyFields(value, copy, map);

@@ -120,8 +120,7 @@ namespace UnityEngine
             return original is GameObject ? clone : map[original];
         }
 
-        public static void Destroy(Object obj) { World.Destroy(obj, 0f); }
-        public static void Destroy(Object obj, float t) { World.Destroy(obj, t); }
+        public static void Destroy(Object obj) { World.Destroy(obj); }
         public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
 
         /// <summary>
@@ -165,11 +164,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
-
         public static ScriptableObject CreateInstance(Type type)
         {
             return (ScriptableObject)Activator.CreateInstance(type, true);

@@ -34,7 +34,6 @@ namespace UnityEngine.SceneManagement
 
         public int buildIndex { get { return Entry?.buildIndex ?? -1; } }
         public bool isLoaded { get { return Entry != null; } }
-        public bool IsValid() { return handle != 0; }
 
         public GameObject[] GetRootGameObjects()
         {

@@ -33,7 +33,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> started = new List<MonoBehaviour>();
         private static readonly List<Coroutine> coroutines = new List<Coroutine>();
         private static readonly List<Invocation> invokes = new List<Invocation>();
-        private static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> destroyQueue = new List<Object>();
         internal static readonly List<AsyncOperation> operations = new List<AsyncOperation>();
         internal static readonly List<ParticleSystem> particles = new List<ParticleSystem>();
         private static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
@@ -299,12 +299,12 @@ namespace UnityEngine
             }
         }
 
-        internal static void Destroy(Object obj, float delay)
+        /// <summary>
+        /// The object goes at the end of the frame.
+        /// </summary>
+        internal static void Destroy(Object obj)
         {
-            if (obj != null)
-            {
-                destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-            }
+            destroyQueue.Add(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -368,13 +368,11 @@ namespace UnityEngine
 
         private static void FlushDestroyed()
         {
-            foreach (var entry in destroyQueue.ToList())
+            while (destroyQueue.Count > 0)
             {
-                if (entry.Value <= Time.time + 0.0001f)
-                {
-                    destroyQueue.Remove(entry);
-                    DestroyNow(entry.Key);
-                }
+                Object obj = destroyQueue[0];
+                destroyQueue.RemoveAt(0);
+                DestroyNow(obj);
             }
             objects.RemoveAll(go => go.m_Destroyed);
             started.RemoveAll(mb => mb.m_Destroyed);
@@ -614,7 +612,6 @@ namespace UnityEngine
 
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Tick()
         {
