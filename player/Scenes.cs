@@ -106,15 +106,12 @@ namespace Player
         {
             int chaptersCount = LevelLoader.Instance.TotalChaptersCount;
             GameObject chaptersObject = Obj("Chapters");
-            ChapterSelector selector = chaptersObject.AddComponent<ChapterSelector>();
-            Chapters chapters = chaptersObject.AddComponent<Chapters>();
-            selector.easeCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
-            selector.scrollable = Obj("Scrollable", chaptersObject.transform).transform;
+            Transform scrollable = Obj("Scrollable", chaptersObject.transform).transform;
 
             for (int c = 0; c < chaptersCount; c++)
             {
-                GameObject chapterObject = Obj("Chapter_" + c, selector.scrollable);
-                chapterObject.transform.localPosition = new Vector3(c * selector.distanceBetweenChapters, 0f, 0f);
+                GameObject chapterObject = Obj("Chapter_" + c, scrollable);
+                chapterObject.transform.localPosition = new Vector3(c * 25f, 0f, 0f);
                 Chapter chapter = chapterObject.AddComponent<Chapter>();
                 chapter.chapterNumber = c;
                 Obj("land_top", chapterObject.transform).AddComponent<MeshRenderer>();
@@ -132,6 +129,12 @@ namespace Player
                     chapter.lineRenderers[l] = Obj("Line_" + l, levels.transform).AddComponent<SpriteRenderer>();
                 }
             }
+
+            // The chapters start before the selector and the lock, which may switch them off.
+            ChapterSelector selector = chaptersObject.AddComponent<ChapterSelector>();
+            Chapters chapters = chaptersObject.AddComponent<Chapters>();
+            selector.easeCurve = AnimationCurve.EaseInOut(0f, 0f, 1f, 1f);
+            selector.scrollable = scrollable;
 
             GameObject indicatorsObject = Obj("Indicators", chaptersObject.transform);
             ChapterIndicators indicators = indicatorsObject.AddComponent<ChapterIndicators>();
