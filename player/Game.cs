@@ -118,6 +118,11 @@ namespace Player
             {
                 yield return "turn " + turn;
             }
+            Vector3 scale = go.transform.localScale;
+            if (scale != Vector3.one)
+            {
+                yield return string.Format(CultureInfo.InvariantCulture, "scale {0:F2} {1:F2} {2:F2}", scale.x, scale.y, scale.z);
+            }
             TextMesh textMesh = go.GetComponent<TextMesh>();
             if (textMesh != null && go.GetComponent<MeshRenderer>().enabled && textMesh.color.a > 0.05f)
             {

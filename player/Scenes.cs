@@ -45,7 +45,7 @@ namespace Player
             cameraObject.transform.position = new Vector3(0f, 10f, -10f);
             cameraObject.transform.eulerAngles = new Vector3(45f, 0f, 0f);
             Camera camera = cameraObject.AddComponent<Camera>();
-            camera.orthographicSize = 4.6f;
+            camera.orthographicSize = 5.5f;
             CameraMan cameraMan = cameraObject.AddComponent<CameraMan>();
             cameraMan.mainCamera = camera;
             SceneTools.Set(cameraMan, "animationCurveIn", AnimationCurve.EaseInOut(0f, 0f, 1f, 1f));
