@@ -38,6 +38,8 @@ public class AnimatableObject : MonoBehaviour
         // call does nothing.
         if (gameObject.activeInHierarchy)
         {
+            // A show or hide still running is stopped, so the two fades do not fight.
+            StopAllCoroutines();
             StartCoroutine(MakeVisible(false));
         }
     }
@@ -46,6 +48,7 @@ public class AnimatableObject : MonoBehaviour
     {
         if (gameObject.activeInHierarchy)
         {
+            StopAllCoroutines();
             StartCoroutine(MakeVisible(true));
         }
     }

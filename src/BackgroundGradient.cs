@@ -44,6 +44,16 @@ public class BackgroundGradient : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// Subscribes again when re-enabled; the first subscription is left to Start, which has the
+    /// material ready.
+    /// </summary>
+    private void OnEnable()
+    {
+        if (material != null)
+            chapterSelector.ChapterSelectEvent += OnChapterSelected;
+    }
+
     private void OnDisable()
     {
         chapterSelector.ChapterSelectEvent -= OnChapterSelected;

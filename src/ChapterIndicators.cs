@@ -105,9 +105,7 @@ public class ChapterIndicators : MonoBehaviour
         indicatorsNormalState[chapter].transform.localScale = selectedScale;
 
         var targetPos = transform.localPosition;
-        // This uses the world x of the indicator, while the animated path uses its local x, so the
-        // two only agree when the indicators' parent sits at the origin.
-        targetPos.x = originalPos.x - indicators[chapter].transform.position.x;
+        targetPos.x = originalPos.x - indicators[chapter].transform.localPosition.x;
         transform.localPosition = targetPos;
     }
 

@@ -30,7 +30,7 @@ public class ChapterSelector : MonoBehaviour
     // ChangeChapterButton
     private ChangeChapterButton prevButton;
     private ChangeChapterButton nextButton;
-    private float cameraRate;
+    private float cameraRate = 1f;
 
     private bool isInTransition = false;
     private int prevSelectedChapter;
@@ -145,10 +145,10 @@ public class ChapterSelector : MonoBehaviour
     public void SetChapter(int chapterNumber, bool animated)
     {
         // FIX BUG WHEN CHAPTERS COUNT IS CHANGED BACKEND
-        if(chapter>= chaptersScript.chapters.Length)
-        chapter = LevelLoader.Instance.TotalChaptersCount - 1;
-        if (chapter < 0)
-            chapter = 0;
+        if(chapterNumber>= chaptersScript.chapters.Length)
+        chapterNumber = LevelLoader.Instance.TotalChaptersCount - 1;
+        if (chapterNumber < 0)
+            chapterNumber = 0;
 
         // Deselects the old chapter before the index is overwritten, passing along the chapter
         // being moved to.

@@ -22,7 +22,10 @@ public class CloudsParticles : MonoBehaviour
 
         // Base rate captured once; StartParticles scales from it, not from the current rate.
         stockEmissionRate = ps.emission.rateOverTimeMultiplier;
+    }
 
+    void OnEnable()
+    {
         if (GameManager.Instance != null)
             GameManager.Instance.RestartEvent += OnRestart;
     }

@@ -225,7 +225,8 @@ public class ConnectionManager : MonoBehaviour
     /// </summary>
     void FindPathFrom(ModuleConnector connector)
     {
-        List<ModuleConnector> list = FindGroupWith(connector);
+        // A shape with a single exit has no group: its one connector is the whole group.
+        List<ModuleConnector> list = FindGroupWith(connector) ?? new List<ModuleConnector> { connector };
         for (int i = 0; i < list.Count; i++)
         {
             if (FindSimilarConnector(list[i], path))

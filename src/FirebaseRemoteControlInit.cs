@@ -29,14 +29,15 @@ public class FirebaseRemoteControlInit : MonoBehaviour
         dependencyStatus = FirebaseApp.CheckDependencies();
         if (dependencyStatus != DependencyStatus.Available)
         {
-            // The repair runs asynchronously, and its continuation sets the defaults only if the
-            // dependencies are then available. Nothing here waits for it.
+            // The repair runs asynchronously, and its continuation sets the defaults and fetches
+            // only if the dependencies are then available.
             FirebaseApp.FixDependenciesAsync().ContinueWith(task =>
             {
                 dependencyStatus = FirebaseApp.CheckDependencies();
                 if (dependencyStatus == DependencyStatus.Available)
                 {
                     InitializeFirebase();
+                    FetchData();
                 }
                 else
                 {
@@ -51,11 +52,9 @@ public class FirebaseRemoteControlInit : MonoBehaviour
         else
         {
             InitializeFirebase();
+            FetchData();
         }
 
-        // The fetch is started straight after the dependency check, without waiting for the
-        // asynchronous repair above to finish.
-        FetchData();
         yield return null;
     }
 
@@ -91,11 +90,6 @@ public class FirebaseRemoteControlInit : MonoBehaviour
             {
                 Debug.Log("Fetch completed successfully!");
             }
-
-            // Raised only when the task completed without cancel or fault. It is raised before the
-            // fetched values are activated below.
-            if(FetchCompleteSuccess != null)
-                FetchCompleteSuccess();
         }
 
         var info = FirebaseRemoteConfig.Info;
@@ -113,7 +107,9 @@ public class FirebaseRemoteControlInit : MonoBehaviour
                                        info.FetchTime));
                     }
 
-                    
+                    // Raised once the fetched values are active, so handlers read them.
+                    if(FetchCompleteSuccess != null)
+                        FetchCompleteSuccess();
                     break;
                 }
             case LastFetchStatus.Failure:

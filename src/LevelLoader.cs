@@ -74,7 +74,8 @@ public class LevelLoader : MonoBehaviour
             return;
         }
 
-        cameraMan = SceneController.Instance.cameraMan;
+        if(SceneController.Instance != null)
+            cameraMan = SceneController.Instance.cameraMan;
 
         if(SceneController.Instance != null)
             SceneController.Instance.AfterSceneLoad += AfterSceneLoad;

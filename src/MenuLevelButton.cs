@@ -208,6 +208,7 @@ public class MenuLevelButton : global::UI.Button3D
 	protected void StopPulseAnimation()
 	{
 		if (animation != null) StopCoroutine(animation);
+		transform.localScale = originalScale;
     }
 
     protected void StopOldAndStartNew()

@@ -121,34 +121,34 @@ public class SceneController : MonoBehaviour
         yield return null;
 
         if (progressText != null)
-        {
             progressText.text = "Loading 0";
 
-            // Subscribed before the load starts so ActivateScene catches this scene's sceneLoaded.
-            // It then unsubscribes itself.
-            SceneManager.sceneLoaded += ActivateScene;
-            // Инициируем асинхронную загрузку
-            var ao = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
+        // Subscribed before the load starts so ActivateScene catches this scene's sceneLoaded.
+        // It then unsubscribes itself.
+        SceneManager.sceneLoaded += ActivateScene;
+        // Инициируем асинхронную загрузку
+        var ao = SceneManager.LoadSceneAsync(sceneName, LoadSceneMode.Additive);
 
-            int progress = 0;
-            var sb = new StringBuilder();
+        int progress = 0;
+        var sb = new StringBuilder();
 
-            while (!ao.isDone)
-            {
-                // Async progress stops near 0.9 until activation, so it is stretched by 100/89:
-                // 0.45 shows 50 and 0.89 shows 100.
-                progress = ((int)(ao.progress * 100)) * 100 / 89;
+        while (!ao.isDone)
+        {
+            // Async progress stops at 0.9 until activation, so it is stretched by 100/90:
+            // 0.45 shows 50 and 0.9 shows 100.
+            progress = ((int)(ao.progress * 100)) * 100 / 90;
 
-                sb.Clear();
-                sb.Append("Loading ");
-                sb.Append(progress);
+            sb.Clear();
+            sb.Append("Loading ");
+            sb.Append(progress);
+            if (progressText != null)
                 progressText.text = sb.ToString();
 
-                yield return null;
-            }
-
-            progressText.enabled = false;
+            yield return null;
         }
+
+        if (progressText != null)
+            progressText.enabled = false;
 
         yield break;
     }

@@ -87,7 +87,8 @@ public class SoundManager : MonoBehaviour
             StopEfxAudioSources();
             StartCoroutine(FadeOut(WaterFallSource, 5));
             StartCoroutine(FadeOut(EfxSource, 5));
-            StartCoroutine(FadeOut(MusicSource, 5));
+            // Kept as the music fade, so turning sound back on stops it before the music fades in.
+            musicCoroutine = StartCoroutine(FadeOut(MusicSource, 5));
             StartCoroutine(FadeOut(AqueductsSource, 5));
             soundOn = false;
         }

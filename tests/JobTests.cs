@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Board.Shapes;
 using Coomon;
 using Firebase.Analytics;
@@ -65,6 +66,9 @@ namespace Tests
             Assert.Equal(3, Play.Get<ChapterSelector>("Chapters").GetActiveChapter());
             Assert.False(Play.Active("Level_3_0"));
             Assert.True(Play.Active("UnlockButtons"));
+
+            Play.Get<ChapterSelector>("Chapters").SetChapter(1);
+            Assert.Equal(-1f, Play.Get<Transform>("Indicators").localPosition.x, 4);
             Assert.Empty(World.Errors);
         }
 
@@ -198,6 +202,7 @@ namespace Tests
 
             Play.Tap("Level_0_1");
             Play.Running();
+            SceneController.Instance.progressText = null;
             Play.Escape();
             Play.InMenu();
             Assert.False(World.QuitRequested);
@@ -296,6 +301,11 @@ namespace Tests
             Assert.True(SoundManager.Instance.soundOn);
             Assert.True(SoundManager.Instance.MusicSource.isPlaying);
             Assert.Equal(Style.Instance.style.button3DNormal, Play.Get<SpriteRenderer>("Sound").color);
+
+            World.Wait(3f);
+            Play.Tap("Sound", 2);
+            World.Wait(3f);
+            Assert.True(SoundManager.Instance.MusicSource.isPlaying);
             Assert.Empty(World.Errors);
         }
 
@@ -310,7 +320,10 @@ namespace Tests
 
             File.WriteAllText(FirebaseRemoteConfig.FetchFilePath, "{\"ad_frequency\": 100, \"adsDelay\": 30}");
             Play.Reboot(folder);
-            Assert.True(Play.Settled(() => FirebaseRemoteConfig.GetValue("ad_frequency").LongValue == 100));
+            long seenOnSuccess = 0;
+            Play.Get<FirebaseRemoteControlInit>("FirebaseRemoteControl").FetchCompleteSuccess += () => seenOnSuccess = FirebaseRemoteConfig.GetValue("ad_frequency").LongValue;
+            Assert.True(Play.Settled(() => Interlocked.Read(ref seenOnSuccess) != 0));
+            Assert.Equal(100, seenOnSuccess);
             Assert.Equal(30, FirebaseRemoteConfig.GetValue("adsDelay").LongValue);
             Assert.Equal(0, FirebaseRemoteConfig.GetValue("adsDelayFirstStart").LongValue);
         }
@@ -413,6 +426,9 @@ namespace Tests
             Assert.InRange(look.GetFloat("_LightAttenuation"), 1.3f, 1.4f);
             pulse.StopImmediatelyPulseAnimation();
             Assert.Equal(0.95f, look.GetFloat("_LightAttenuation"));
+            pulse.StartPulseAnimation();
+            World.Wait(3.5f);
+            Assert.InRange(look.GetFloat("_LightAttenuation"), 1.2f, 1.4f);
             Assert.Empty(World.Errors);
         }
     }

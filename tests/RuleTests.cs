@@ -178,9 +178,9 @@ namespace Tests
         }
 
         [Fact]
-        public void ChapterArrows_GreyAndStillAtFirstAndLastChapter()
+        public void ChapterRange_ArrowsGreyAndStillAtEnds_SavedChapterBeyondOpensTheLast()
         {
-            Play.Menu();
+            string folder = Play.Menu();
             ChapterSelector selector = Play.Get<ChapterSelector>("Chapters");
             Play.Tap("Prev");
             Assert.Equal(0, selector.GetActiveChapter());
@@ -191,6 +191,12 @@ namespace Tests
             Assert.Equal(3, selector.GetActiveChapter());
             Assert.Equal(Style.Instance.style.button3DDisabled, Play.Get<SpriteRenderer>("Next").color);
             Assert.Equal(Style.Instance.style.button3DNormal, Play.Get<SpriteRenderer>("Prev").color);
+
+            SaveManager.Instance.CurrentChapterNum = 6;
+            Play.Reboot(folder);
+            Play.InMenu();
+            Assert.Equal(3, Play.Get<ChapterSelector>("Chapters").GetActiveChapter());
+            Assert.Empty(World.Errors);
         }
 
         [Theory]
@@ -228,7 +234,7 @@ namespace Tests
         }
 
         [Fact]
-        public void UnlockByAd_OnlyWhenWatched_ShowsNoAdsButton()
+        public void UnlockByAd_OnlyWhenWatched_ShowsNoAdsButton_ThatBringsTheButtonsBack()
         {
             Play.Menu();
             Play.Tap("Indicator_3");
@@ -240,11 +246,14 @@ namespace Tests
             Play.Tap("PayButton(Clone)#5");
             World.Wait(1f);
             Assert.Equal(UnlockType.None, SaveManager.Instance.unlockType);
+            Assert.True(Play.Until(() => Play.Active("NoAds")));
+            Play.Tap("NoAds");
             World.Wait(4f);
             Assert.Equal(UnlockType.Advertises, SaveManager.Instance.unlockType);
             Assert.True(Play.Active("Level_3_0"));
             Assert.True(Play.Active("NoAds"));
             Assert.Equal("OK", Play.Text("Description"));
+            Assert.True(Play.Get<SpriteRenderer>("PayButton(Clone)").enabled);
         }
 
         [Fact]

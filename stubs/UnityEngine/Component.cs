@@ -61,6 +61,8 @@ namespace UnityEngine
 
         public void StopCoroutine(IEnumerator routine) { World.StopCoroutines(this, routine); }
 
+        public void StopAllCoroutines() { World.StopCoroutines(this, null); }
+
         public void StopCoroutine(Coroutine routine)
         {
             if (routine != null)

@@ -294,9 +294,11 @@ namespace Board.Shapes
         {
             if (tutorialAnim != null)
             {
-                StopCoroutine(tutorialAnim);
+                // Back at rest, so the new pulse does not take a mid-pulse value as its base.
+                StopImmediatelyPulseAnimation();
             }
 
+            continuePulse = true;
             tutorialAnim = PulseAnim();
             StartCoroutine(tutorialAnim);
         }
