@@ -10,7 +10,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The rules and branches the jobs rest on.
+    /// The rules and branches the game rests on.
     /// </summary>
     public class RuleTests
     {

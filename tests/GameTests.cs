@@ -15,9 +15,9 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// One test per job of DESIGN.md section 1, driven through the player's scenes.
+    /// One test for each thing the game does, driven through the player's scenes.
     /// </summary>
-    public class JobTests
+    public class GameTests
     {
         private static bool Logged(string name, string value)
         {
@@ -25,7 +25,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job01_FirstLaunchPlaysLevel00UnderClouds_LaterLaunchOpensMenu()
+        public void FirstLaunchPlaysLevel00UnderClouds_LaterLaunchOpensMenu()
         {
             string folder = Play.NewFolder();
             Play.Reboot(folder);
@@ -46,7 +46,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job02_MenuShowsSavedStates_BrowsesChapters_LocksFromFourth()
+        public void MenuShowsSavedStates_BrowsesChapters_LocksFromFourth()
         {
             Play.Menu("4,0|0");
             Assert.Equal("level_1_passed", Play.Get<SpriteRenderer>("Level_0_0").sprite.name);
@@ -73,7 +73,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job03_LevelButtonZoomsUnderClouds_LoadsBoardAndEnvironment()
+        public void LevelButtonZoomsUnderClouds_LoadsBoardAndEnvironment()
         {
             Play.Menu("1,0");
             float menuSize = Camera.main.orthographicSize;
@@ -93,7 +93,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job04_TappedPieceTurns_WaterRunsThroughToExit()
+        public void TappedPieceTurns_WaterRunsThroughToExit()
         {
             Play.Boot();
             Play.Tap("Cell_2_0");
@@ -110,7 +110,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job05_StepsCounterCountsTurns_WaterBarDrainsWhilePouring()
+        public void StepsCounterCountsTurns_WaterBarDrainsWhilePouring()
         {
             Play.Level(0, 1);
             Assert.Equal("12", Play.Text("Counter"));
@@ -128,7 +128,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job06_WinShowsStars_SavesProgress_OpensNextChapter()
+        public void WinShowsStars_SavesProgress_OpensNextChapter()
         {
             Play.Level(0, 1);
             Play.Taps(Play.Solve01);
@@ -150,7 +150,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job07_StepsRunOut_LoseDialogAndEvent()
+        public void StepsRunOut_LoseDialogAndEvent()
         {
             Play.Level(0, 1);
             Play.Tap("Cell_1_1", 12);
@@ -166,7 +166,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job08_RestartTurnsBoardBack_DrainsWater_ResetsCounter_PlaysAgain()
+        public void RestartTurnsBoardBack_DrainsWater_ResetsCounter_PlaysAgain()
         {
             Play.Level(0, 1);
             Play.Tap("Cell_2_0");
@@ -190,7 +190,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job09_BackToMenuFromDialogAndEscape_EscapeInMenuQuits()
+        public void BackToMenuFromDialogAndEscape_EscapeInMenuQuits()
         {
             Play.Boot();
             Play.Taps(Play.Solve00);
@@ -213,7 +213,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job10_ProgressChapterSoundAndUnlockPersistAcrossLaunches()
+        public void ProgressChapterSoundAndUnlockPersistAcrossLaunches()
         {
             string folder = Play.Boot();
             Play.Taps(Play.Solve00);
@@ -236,7 +236,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job11_UnlockRefusesUnpaid_PaidOpensChapters_NoAdsLeadsToDonations()
+        public void UnlockRefusesUnpaid_PaidOpensChapters_NoAdsLeadsToDonations()
         {
             string folder = Play.Menu();
             Play.Tap("Indicator_3");
@@ -264,7 +264,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job12_CloudButtonReadsSlotIntoProgress_WinUploadsIt()
+        public void CloudButtonReadsSlotIntoProgress_WinUploadsIt()
         {
             Play.Menu();
             Play.WriteSlot(Play.Slot, "3,0");
@@ -282,7 +282,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job13_SoundFollowsGame_SoundButtonTurnsItOffAndOn()
+        public void SoundFollowsGame_SoundButtonTurnsItOffAndOn()
         {
             Play.Boot();
             Assert.True(SoundManager.Instance.WaterStreamSource.isPlaying);
@@ -310,7 +310,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job14_RemoteConfigDefaultsUntilFetchedValuesActivate()
+        public void RemoteConfigDefaultsUntilFetchedValuesActivate()
         {
             string folder = Play.NewFolder();
             Play.Reboot(folder);
@@ -329,7 +329,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job15_SeasonOfTodayShowsDecorationsSnowAndWinterKeyword()
+        public void SeasonOfTodayShowsDecorationsSnowAndWinterKeyword()
         {
             Play.Boot();
             DateTime today = DateTime.Today;
@@ -348,7 +348,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job16_TextsFromLanguageFile_KeyShownWhenMissing()
+        public void TextsFromLanguageFile_KeyShownWhenMissing()
         {
             Play.Menu();
             Assert.Equal("Unlock all chapters", Play.Text("Title"));
@@ -361,7 +361,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job17_RateOpensStoreLink_LinksListedPerStore()
+        public void RateOpensStoreLink_LinksListedPerStore()
         {
             Play.Menu();
             ReleaseManager.instance.store = AppStore.MiMarket;
@@ -376,7 +376,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job18_FrameRate60OnAction_30WhenIdle_60HeldAtGameEnd()
+        public void FrameRate60OnAction_30WhenIdle_60HeldAtGameEnd()
         {
             Play.Boot();
             Play.Tap("Cell_2_0");
@@ -391,7 +391,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job19_VisualHelpersRunWithTheirObjects()
+        public void VisualHelpersRunWithTheirObjects()
         {
             Play.Boot();
             Assert.True(Shader.IsKeywordEnabled("WATER_VERTEX_DISPLACEMENT_ON"));
