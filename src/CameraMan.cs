@@ -40,7 +40,7 @@ public class CameraMan : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        float screenProportion = (float)Screen.width / (float)Screen.height;
+        float screenProportion = (float)Screen.width / Screen.height;
         cameraRate = referenceScreenProportion / screenProportion;
 
         if (cameraRate >= 1.25f)

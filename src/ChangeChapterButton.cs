@@ -89,8 +89,7 @@ public class ChangeChapterButton : Button3D
     private void Disable()
     {
         TerminateAnimation();
-        var color = (Style.Instance.style.button3DDisabled);
-        normalRenderer.color = color;
+        normalRenderer.color = Style.Instance.style.button3DDisabled;
         // The pressed overlay is hidden in both states.
         pressedRenderer.color = Style.Instance.transparent;
         clickable = false;

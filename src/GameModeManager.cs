@@ -250,7 +250,7 @@ public class GameModeManager : MonoBehaviour {
                 break;
 
             case GameModesEnum.LimitedWater:
-                float percentage = (float)attemptsCount / (float)max;
+                float percentage = (float)attemptsCount / max;
                 if (percentage >= 0.4)
                     state = LevelStateEnum.ThreeStars;
                 else if(percentage >= 0.2 && percentage < 0.4)

@@ -54,7 +54,7 @@ public class WaterIndicator : Indicator
         // Negative counts leave the bar at its last size. Example: 3 of 12 gives scale.z 0.25.
         if (count >= 0)
         {
-            scale.z = (float)count / (float)max;
+            scale.z = (float)count / max;
             waterIndicator.localScale = scale;
         }
     }
